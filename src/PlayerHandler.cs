@@ -415,11 +415,11 @@ public class PlayerHandler : MonoBehaviour
         try
         {
             // The lookup failing is only logged; the entity restarts either way.
-            GameObject.Find("Level Settings").GetComponent<LevelSettings>().deaths++;
+            GameObject.Find("LevelSettings").GetComponent<LevelSettings>().deaths++;
         }
         catch(System.Exception)
         {
-            Debug.LogError("Level Settings not found");
+            Debug.LogError("LevelSettings not found");
         }
         entity.Restart();
     }

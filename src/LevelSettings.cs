@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LevelSettings : MonoBehaviour
+{
+    public bool useOneController;
+    public int deaths;
+}
