@@ -68,7 +68,7 @@ namespace UnityEngine
             }
         }
 
-        internal static IEnumerable<T> All<T>()
+        internal static List<T> All<T>()
         {
             return world.SelectMany(g => g.components.OfType<T>()).ToList();
         }
@@ -81,7 +81,7 @@ namespace UnityEngine
         // Sends OnTriggerEnter2D to both objects when two boxes, one a trigger, start to overlap.
         private static void Triggers()
         {
-            List<BoxCollider2D> boxes = All<BoxCollider2D>().ToList();
+            List<BoxCollider2D> boxes = All<BoxCollider2D>();
             HashSet<(BoxCollider2D, BoxCollider2D)> now = new HashSet<(BoxCollider2D, BoxCollider2D)>();
             for (int i = 0; i < boxes.Count; i++)
             {

@@ -146,7 +146,7 @@ namespace UnityEngine
         public const float Rad2Deg = 180f / MathF.PI;
 
         public static float Asin(float f) => MathF.Asin(f);
-        public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
+        public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static float Min(float a, float b) => Math.Min(a, b);
         public static int RoundToInt(float f) => (int)MathF.Round(f);
     }
