@@ -73,7 +73,9 @@ public class UIManager : MonoBehaviour {
 		// Once the match is won, Escape loads the first scene instead of toggling the pause menu.
 		// This check runs before the handler block, so it still works while timeScale is zero.
 		if (hasWon && Input.GetButtonDown("Escape")) {
+			Time.timeScale = 1.0f;
 			SceneManager.LoadScene(0);
+			return;
 		}
 
 		if (handler != null) {

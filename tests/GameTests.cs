@@ -216,6 +216,7 @@ public class GameTests
         Play("press Escape", "run 0.1");
         Assert.NotSame(handler, Get<PlayerHandler>("Players Handler"));
         Assert.False(Shown("Panel_WinScreen"));
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
