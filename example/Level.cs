@@ -4,7 +4,7 @@ using System;
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
-using S = PlayerHandler.S;
+using State = PlayerHandler.State;
 
 public static class Level
 {
@@ -38,9 +38,9 @@ public static class Level
         players.AddComponent<EntityHandler>();
         handler.alignWithCamSize = true;
         handler.powerupDuration = new float[] { 5, -1, -1, -1 };
-        handler.instantStates = new S[] { S.meetUp, S.heal, S.wipeArea };
-        handler.immobilizedStates = new S[] { S.meetUp };
-        handler.invincibleStates = new S[] { S.absorb };
+        handler.instantStates = new State[] { State.meetUp, State.heal, State.wipeArea };
+        handler.immobilizedStates = new State[] { State.meetUp };
+        handler.invincibleStates = new State[] { State.absorb };
         handler.defaultMat = new Material { name = "default" };
         handler.disabledMat = new Material { name = "disabled" };
         handler.damageMat = new Material { name = "damage" };
@@ -122,7 +122,7 @@ public static class Level
                 projectile.Setup(Get<PlayerHandler>("Players Handler"));
                 break;
             case "powerup":
-                AddMover("Powerup", F(2), F(3), 0.5f, 0, 0).AddComponent<Powerup>().powerup = Enum.Parse<S>(w[1]);
+                AddMover("Powerup", F(2), F(3), 0.5f, 0, 0).AddComponent<Powerup>().powerup = Enum.Parse<State>(w[1]);
                 break;
             case "run":
                 for (int i = Mathf.RoundToInt(F(1) * 60); i > 0 && !Engine.quit; i--)

@@ -22,7 +22,7 @@ public class PlayerHandler : MonoBehaviour
     /// The value minus one indexes powerupDuration, so none has no slot, and every other value used
     /// needs an entry (four in all).
     /// </summary>
-    public enum S
+    public enum State
     {
         none,
         absorb,
@@ -32,17 +32,17 @@ public class PlayerHandler : MonoBehaviour
     };
 
     [Space(10)]
-    public S state;
-    public S powerup;
+    public State state;
+    public State powerup;
     private bool specialStateActive;
     /// <summary>
     /// A positive entry is a timed power-up in seconds; any other entry needs its state in
     /// instantStates to be usable at all.
     /// </summary>
     public float[] powerupDuration = new float[1];
-    public S[] immobilizedStates = new S[0];
-    public S[] invincibleStates = new S[0];
-    public S[] instantStates = new S[0];
+    public State[] immobilizedStates = new State[0];
+    public State[] invincibleStates = new State[0];
+    public State[] instantStates = new State[0];
 
     [Header("Special State: Meet-up")]
     public float meetSpeed = 40f;
@@ -185,7 +185,7 @@ public class PlayerHandler : MonoBehaviour
     void UpdatePowerup()
     {
         // Update the powerup actives
-        if (state != S.none)
+        if (state != State.none)
         {
             // Positive powerup duration (not a press once powerup)
             if (powerupCounter > 0)
@@ -193,7 +193,7 @@ public class PlayerHandler : MonoBehaviour
                 powerupCounter -= Time.deltaTime;
                 if (powerupCounter <= 0)
                 {
-                    state = S.none;
+                    state = State.none;
                 }
             }
             // Negative powerup duration (press once powerup)
@@ -205,13 +205,13 @@ public class PlayerHandler : MonoBehaviour
                 }
                 else
                 {
-                    state = S.none;
+                    state = State.none;
                 }
             }
         }
 
         // Update powerup?
-        if (powerup != S.none && state == S.none)
+        if (powerup != State.none && state == State.none)
         {
             if (Input.GetButtonDown("UsePowerup"))
             {
@@ -220,7 +220,7 @@ public class PlayerHandler : MonoBehaviour
                 if (powerupDuration[(int)powerup - 1] > 0 || InstantPowerup())
                 {
                     state = powerup;
-                    powerup = S.none;
+                    powerup = State.none;
                     powerupCounter = powerupDuration[(int)state - 1];
                 }
             }
@@ -229,7 +229,7 @@ public class PlayerHandler : MonoBehaviour
     void UpdateSpecialPowerups()
     {
         // Special states
-        if (state == S.meetUp)
+        if (state == State.meetUp)
         {
             // The midpoint and starting positions are captured once, so both players follow a
             // fixed axis until they meet.
@@ -251,13 +251,13 @@ public class PlayerHandler : MonoBehaviour
                 EndSpecialPowerup();
             }
         }
-        else if (state == S.heal)
+        else if (state == State.heal)
         {
             // Max health 100 at 0.25 heals 25, applied once.
             Heal(entity.maxHealth * healingPercent);
             EndSpecialPowerup();
         }
-        else if (state == S.wipeArea)
+        else if (state == State.wipeArea)
         {
             GameObject[] allDamageProjectiles = GameObject.FindGameObjectsWithTag("DmgProjectile");
             for (int i = 0; i < allDamageProjectiles.Length; i++)
@@ -284,7 +284,7 @@ public class PlayerHandler : MonoBehaviour
     void EndSpecialPowerup()
     {
         specialStateActive = false;
-        state = S.none;
+        state = State.none;
     }
     void UpdateLines()
     {
@@ -330,7 +330,7 @@ public class PlayerHandler : MonoBehaviour
     void UpdateLineMat()
     {
         // Cooldown takes priority over absorb, which takes priority over the default material.
-        Material mat = cooldown ? disabledMat : state == S.absorb ? damageMat : defaultMat;
+        Material mat = cooldown ? disabledMat : state == State.absorb ? damageMat : defaultMat;
         LineRenderer lrB = playerB.GetComponent<LineRenderer>();
         if (lrB.material != mat)
         {
@@ -339,7 +339,7 @@ public class PlayerHandler : MonoBehaviour
     }
     public float GetPowerupDuration()
     {
-        if (state != S.none)
+        if (state != State.none)
         {
             // Returns the configured length of the active state, not the time left.
             return powerupDuration[(int)state - 1];
@@ -388,7 +388,7 @@ public class PlayerHandler : MonoBehaviour
                 if (hits[i].transform.tag == "DmgProjectile")
                 {
                     // Absorb Sound
-                    if (state == S.absorb)
+                    if (state == State.absorb)
                     {
                         GameObject.Find("Speaker").GetComponent<Speaker>().PlaySound("Absorb");
                     }

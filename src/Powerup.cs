@@ -4,7 +4,7 @@ using UnityEngine;
 [RequireComponent(typeof(MovementManager))]
 public class Powerup : MonoBehaviour
 {
-    public PlayerHandler.S powerup;
+    public PlayerHandler.State powerup;
     void OnTriggerEnter2D(Collider2D col)
     {
         if(col.tag == "Player")

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using S = PlayerHandler.S;
+using State = PlayerHandler.State;
 
 // Plays the level that the example builds, one job a test, through the stand-in's frame loop.
 public class GameTests
@@ -105,7 +105,7 @@ public class GameTests
     [Fact]
     public void ShotDoesNoDamageWhileInvincibleOrWhileTheLineIsDropped()
     {
-        handler.powerup = S.absorb;
+        handler.powerup = State.absorb;
         Play("press UsePowerup", "run 0.1", "shot 0 0", "run 0.1");
         Assert.Equal(100f, handler.entity.health);
         Assert.True(Get<AudioSource>("Audio_Absorb").isPlaying);
@@ -133,31 +133,31 @@ public class GameTests
     public void PowerupTouchingAPlayerIsHeldInsteadOfTheLastAndDisappears()
     {
         Play("powerup absorb -2 0", "run 0.1", "powerup heal 2 0.5", "run 0.1");
-        Assert.Equal(S.heal, handler.powerup);
+        Assert.Equal(State.heal, handler.powerup);
         Assert.Null(GameObject.Find("Powerup"));
     }
 
     [Fact]
     public void TimedPowerupIsActiveForItsDuration()
     {
-        handler.powerup = S.absorb;
+        handler.powerup = State.absorb;
         Play("press UsePowerup", "run 1");
-        Assert.Equal(S.absorb, handler.state);
-        Assert.Equal(S.none, handler.powerup);
+        Assert.Equal(State.absorb, handler.state);
+        Assert.Equal(State.none, handler.powerup);
         Assert.Equal("damage", Line(handler.playerB).material.name);
         Assert.Equal(0.8, Get<Image>("Image_Powerup").fillAmount, 1);
         Play("run 4.1");
-        Assert.Equal(S.none, handler.state);
+        Assert.Equal(State.none, handler.state);
     }
 
     [Fact]
     public void PowerupWithoutDurationOrInstantEntryStaysHeld()
     {
-        handler.instantStates = new S[0];
-        handler.powerup = S.heal;
+        handler.instantStates = new State[0];
+        handler.powerup = State.heal;
         Play("press UsePowerup", "run 0.1");
-        Assert.Equal(S.heal, handler.powerup);
-        Assert.Equal(S.none, handler.state);
+        Assert.Equal(State.heal, handler.powerup);
+        Assert.Equal(State.none, handler.state);
     }
 
     [Fact]
@@ -165,11 +165,11 @@ public class GameTests
     {
         Play("run 0.1");
         handler.entity.health = 50;
-        handler.powerup = S.heal;
+        handler.powerup = State.heal;
         Play("press UsePowerup", "run 1");
         Assert.Equal(75f, handler.entity.health);
         handler.entity.health = 90;
-        handler.powerup = S.heal;
+        handler.powerup = State.heal;
         Play("press UsePowerup", "run 0.1");
         Assert.Equal(100f, handler.entity.health);
     }
@@ -177,7 +177,7 @@ public class GameTests
     [Fact]
     public void WipeAreaDestroysOnlyShotsNearEitherPlayer()
     {
-        handler.powerup = S.wipeArea;
+        handler.powerup = State.wipeArea;
         Play("shot -2 0.3", "shot 2 -0.3", "shot 0 3", "press UsePowerup", "run 0.1");
         Assert.Equal(1, Shots());
     }
@@ -185,13 +185,13 @@ public class GameTests
     [Fact]
     public void MeetUpBringsThePlayersTogetherAndHoldsTheirMovement()
     {
-        handler.powerup = S.meetUp;
+        handler.powerup = State.meetUp;
         Play("axis Vertical_A 1", "press UsePowerup", "run 1");
-        Assert.Equal(S.meetUp, handler.state);
+        Assert.Equal(State.meetUp, handler.state);
         Assert.Equal(0f, handler.playerA.transform.position.y);
         Assert.True(handler.playerA.transform.position.x > -1.5f);
         Play("axis Vertical_A 0", "run 3");
-        Assert.Equal(S.none, handler.state);
+        Assert.Equal(State.none, handler.state);
         Assert.True(Vector3.Distance(handler.playerA.transform.position, handler.playerB.transform.position) <= handler.meetThresholdDistance);
     }
 
@@ -256,7 +256,7 @@ public class GameTests
     public void HudShowsPowerHeldPowerupTimeAndCooldownMarker()
     {
         handler.cooldownRequirement = 0.25f;
-        handler.powerup = S.meetUp;
+        handler.powerup = State.meetUp;
         Play("run 1");
         Image fireBar = Get<Image>("Image_FirePower");
         Assert.Equal(270f, Get<Image>("Image_CooldownIndicator").transform.eulerAngles.z);
