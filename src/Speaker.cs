@@ -32,8 +32,7 @@ public class Speaker : MonoBehaviour
         // keep whatever pitch was set last.
         if (maxPitch > minPitch)
         {
-            float pitch = Random.Range(minPitch, maxPitch);
-            a.pitch = pitch;
+            a.pitch = Random.Range(minPitch, maxPitch);
         }
 
         a.Play();

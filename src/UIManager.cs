@@ -187,8 +187,7 @@ public class UIManager : MonoBehaviour {
 		// controls are left unchanged.
 		for (int i = 0; i < panel_menu.transform.childCount; i++) {
 
-			Transform panel = panel_menu.transform;
-			Transform child = panel.GetChild(i);
+			Transform child = panel_menu.transform.GetChild(i);
 
 			// Check the type of UI child currently being checked. If it's inactive, disable interactions.
 			if (child.GetComponent<Button>() != null)
